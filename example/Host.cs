@@ -166,7 +166,7 @@ public static class Host {
 
     public static string Status(GameController gc) {
         GameObject level = gc.currentLevelContainer;
-        GameObject player = GameObject.FindWithTag("Player");
+        MainChar player = UnityEngine.Object.FindObjectsOfType<MainChar>().FirstOrDefault();
         Text score = gc.scoreText;
         string line = $"state={gc.currentState} level={(level != null && level.activeInHierarchy ? level.name : "none")}"
             + $" score={(score.enabled && score.gameObject.activeInHierarchy ? score.text : "hidden")}"

@@ -85,7 +85,7 @@ namespace UnityEngine {
             }
         }
 
-        private static IEnumerable<T> Live<T>() {
+        internal static IEnumerable<T> Live<T>() {
             return All().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<T>()).ToList();
         }
 

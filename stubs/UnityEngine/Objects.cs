@@ -56,6 +56,11 @@ namespace UnityEngine {
         }
 
         /// <summary>
+        /// The components of type T on active objects.
+        /// </summary>
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.Live<T>().ToArray();
+
+        /// <summary>
         /// The object and its children leave the world at once; their coroutines end.
         /// </summary>
         public static void Destroy(GameObject obj) {
@@ -81,10 +86,6 @@ namespace UnityEngine {
             this.name = name;
             transform = (Transform)Add(typeof(Transform));
             Engine.roots.Add(transform);
-        }
-
-        public static GameObject FindWithTag(string tag) {
-            return Engine.All().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
 
         public void SetActive(bool value) {
