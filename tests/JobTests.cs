@@ -90,21 +90,21 @@ public class JobTests : SceneTest {
     }
 
     [Fact]
-    public void RedPotionsShowTrianglesThenCloudsThatDrift() {
+    public void RedPotionsShowTrianglesThenCloudsAndTheMoverPingPongs() {
         Transform mover = gc.initialMenu.transform.Find("Mover");
         Play("wait 4.5");
         Assert.InRange(mover.localPosition.x, -964, -962);
+        Play("wait 4.6");
+        Assert.True(mover.GetComponent<SpriteRenderer>().flipX);
         Play("space");
         Assert.False(gc.triangleHost.activeSelf);
         Play("down 0.2");
         Assert.True(gc.triangleHost.activeSelf);
         Assert.False(gc.cloudHost.activeSelf);
         Transform triangle = gc.triangleHost.transform.Find("Triangle");
-        Vector3 before = triangle.position;
         float angle = triangle.localEulerAngles.z;
         Play("t", "down 0.2");
         Assert.True(gc.cloudHost.activeSelf);
-        Assert.NotEqual(before, triangle.position);
         Assert.True(triangle.localEulerAngles.z > angle);
     }
 
