@@ -54,12 +54,11 @@ public static class Host {
         GameObject bolt = Make("PoisonBolt", prefabs, 0, 0, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(PoisonBolt));
         GameObject[] levels = Enumerable.Range(0, 3).Select(n => Level(n, prefabs)).ToArray();
         Potions(levels[0], "1");
-        Part(levels[0], "Spikes", "SpikeHolder", -5, 0, typeof(Animator), typeof(AudioSource), typeof(BoxCollider2D), typeof(SpikeHolder), typeof(SpikeClip)).GetComponent<SpikeHolder>().spikeDelay = 1;
+        Spike(levels[0], -5, 0);
         Potions(levels[1], "2");
         Part(levels[1], "Slimes", "Slime", -6, 2, typeof(BoxCollider2D), typeof(Slime)).GetComponent<Slime>().points = new[] { new Vector3(-6, -2), new Vector3(-6, 2) };
-        foreach(Vector3 at in new[] { new Vector3(0, 4), new Vector3(-5.5f, -4) }) {
-            Part(levels[2], "Spikes", "SpikeHolder", at.x, at.y, typeof(Animator), typeof(AudioSource), typeof(BoxCollider2D), typeof(SpikeHolder), typeof(SpikeClip)).GetComponent<SpikeHolder>().spikeDelay = 1;
-        }
+        Spike(levels[2], 0, 4);
+        Spike(levels[2], -5.5f, -4);
         Part(levels[2], "Shooters", "PoisonShooter", -6, 8, typeof(PoisonShooter)).GetComponent<PoisonShooter>().poisonBolt = bolt;
         Part(levels[2], "Angels", "Angel", 0, -8, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Angel));
         Part(levels[2], null, "Orb", 6, 0, typeof(BoxCollider2D), typeof(FinalOrb));
@@ -121,6 +120,14 @@ public static class Host {
         Part(level, "Potions", "pb" + kind, 0, 5);
         Part(level, "Potions", "pr" + kind, 0, -3);
         Part(level, "Potions", "py" + kind, 0, -5);
+    }
+
+    /// <summary>
+    /// A SpikeHolder that attacks one second after it is started.
+    /// </summary>
+    private static void Spike(GameObject level, float x, float y) {
+        Part(level, "Spikes", "SpikeHolder", x, y, typeof(Animator), typeof(AudioSource), typeof(BoxCollider2D), typeof(SpikeHolder), typeof(SpikeClip))
+            .GetComponent<SpikeHolder>().spikeDelay = 1;
     }
 
     private static GameObject Part(GameObject level, string holder, string name, float x, float y, params Type[] components) {

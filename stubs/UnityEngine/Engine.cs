@@ -76,17 +76,11 @@ namespace UnityEngine {
 
         private static bool Runs(MonoBehaviour b) => b.enabled && b.gameObject.activeInHierarchy;
 
-        internal static IEnumerable<GameObject> All() {
-            var stack = new Stack<Transform>(roots.AsEnumerable().Reverse());
-            while(stack.Count > 0) {
-                Transform t = stack.Pop();
-                yield return t.gameObject;
-                for(int i = t.children.Count - 1; i >= 0; i--) stack.Push(t.children[i]);
-            }
-        }
-
+        /// <summary>
+        /// The components of type T on active objects, in tree order.
+        /// </summary>
         internal static IEnumerable<T> Live<T>() {
-            return All().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<T>()).ToList();
+            return roots.ToArray().SelectMany(t => t.gameObject.GetComponentsInChildren<T>()).ToList();
         }
 
         /// <summary>
