@@ -34,7 +34,7 @@ public class Slime : MonoBehaviour {
             if(indexIncreasing) {
                 if (currentIndex < points.Length - 1) {
                     currentIndex++;
-                } else {
+                } else if (currentIndex > 0) {
                     indexIncreasing = !indexIncreasing;
                     currentIndex--;
                 }

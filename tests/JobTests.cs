@@ -130,6 +130,10 @@ public class JobTests : SceneTest {
         float score = float.Parse(gc.scoreText.text);
         Assert.Contains("player=0.0,0.0", Play("wait 3"));
         Assert.True(float.Parse(gc.scoreText.text) < score - 10);
+        Slime slime = gc.currentLevelContainer.GetComponentInChildren<Slime>();
+        slime.points = new[] { new Vector3(-6, -2) };
+        Play("wait 3");
+        Assert.Equal(new Vector3(-6, -2), slime.transform.localPosition);
         Play("up 0.4", "t");
         Assert.True(gc.currentLevelContainer.transform.Find("Angels").gameObject.activeSelf);
         Play("down 0.2", "wait 4");
