@@ -18,8 +18,7 @@ public class Angel : MonoBehaviour {
             direction.Normalize();
             // Normalizing first keeps the speed at one unit per second, whatever the distance.
             direction *= 1 * Time.deltaTime;
-            bool flipX = direction.x < 0;
-            sr.flipX = flipX; 
+            sr.flipX = direction.x < 0;
             transform.localPosition += direction;
         }
     }
